@@ -1,0 +1,6 @@
+using System.Collections.Generic;
+
+namespace Serialize {
+    public class ListResource : List<Resource> {
+    }
+}
