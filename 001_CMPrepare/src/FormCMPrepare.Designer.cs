@@ -104,7 +104,7 @@ namespace CMPrepare
             this.labelWelcome.Location = new System.Drawing.Point(180, 20);
             this.labelWelcome.Name = "labelWelcome";
             this.labelWelcome.Size = new System.Drawing.Size(400, 60);
-            this.labelWelcome.Text = "This wizard prepares Lync Server and Office 365 for Contacts Manager. Where will Contacts Manager work?";
+            this.labelWelcome.Text = "This wizard prepares Lync Server and Office 365 for the CM server. Where will the CM server work?";
             // 
             // radioButtonLync
             // 
@@ -289,7 +289,7 @@ namespace CMPrepare
             this.labelPrepare.Location = new System.Drawing.Point(70, 20);
             this.labelPrepare.Name = "labelPrepare";
             this.labelPrepare.Size = new System.Drawing.Size(520, 20);
-            this.labelPrepare.Text = "Preparing Contacts Manager...";
+            this.labelPrepare.Text = "Preparing the CM server...";
             // 
             // listViewSteps
             // 
@@ -386,7 +386,7 @@ namespace CMPrepare
             this.MaximizeBox = false;
             this.Name = "FormCMPrepare";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Text = "Contacts Manager Prepare";
+            this.Text = "CMPrepare";
             this.ResumeLayout(false);
         }
 

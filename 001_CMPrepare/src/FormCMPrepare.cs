@@ -282,7 +282,7 @@ namespace CMPrepare
             }
             await RunStep("Online only flag", () => ErrorOf(Run(ScriptProvider.SetIsonlineOnlyRegistry(cmType == ContactsManagerType.OnlineOnly))));
             pictureBoxFinish.Image = _errors.Count == 0 ? Resources.Success : Resources.Fail;
-            labelFinish.Text = _errors.Count == 0 ? "Contacts Manager is prepared." : "Some steps failed:";
+            labelFinish.Text = _errors.Count == 0 ? "The CM server is prepared." : "Some steps failed:";
             textBoxErrors.Text = string.Join(Environment.NewLine, _errors);
             SetBusy(false);
             ShowPage(_page + 1);
