@@ -48,9 +48,13 @@ namespace System.DirectoryServices.AccountManagement
 
         public static GroupPrincipal FindByIdentity(PrincipalContext context, IdentityType identityType, string identityValue)
         {
-            var group = context.Domain == null ? null : context.Domain.Elements("Group")
-                .FirstOrDefault(g => string.Equals((string)g.Attribute("Name"), identityValue, StringComparison.OrdinalIgnoreCase));
+            var group = context.Domain == null ? null : FindGroup(context.Domain, identityValue);
             return group == null ? null : new GroupPrincipal(group);
+        }
+
+        private static XElement FindGroup(XElement domain, string name)
+        {
+            return domain.Elements("Group").FirstOrDefault(g => string.Equals((string)g.Attribute("Name"), name, StringComparison.OrdinalIgnoreCase));
         }
 
         /// <summary>The direct members, or with <paramref name="recursive"/> the users reached through nested groups too.</summary>
@@ -65,7 +69,7 @@ namespace System.DirectoryServices.AccountManagement
                 members.AddRange(group.Elements("User").Select(u => new UserPrincipal(u.Value)));
                 foreach (var name in group.Elements("Group").Select(g => g.Value).Where(seen.Add))
                 {
-                    var nested = _group.Parent.Elements("Group").FirstOrDefault(g => string.Equals((string)g.Attribute("Name"), name, StringComparison.OrdinalIgnoreCase));
+                    var nested = FindGroup(_group.Parent, name);
                     if (!recursive) members.Add(new GroupPrincipal(nested ?? new XElement("Group", new XAttribute("Name", name))));
                     else if (nested != null) groups.Enqueue(nested);
                 }

@@ -46,10 +46,10 @@ function New-CsTrustedApplicationPool {
     $deployment = Get-StandInData 'Deployment'
     $registrarPool = $deployment.Pools | Where-Object { $_.Registrar -and $Registrar -in $_.Fqdn, "Registrar:$($_.Fqdn)" }
     if (-not $registrarPool) { Write-Error "Registrar `"$Registrar`" is not a registrar service in the topology."; return }
-    $siteFound = Get-CsSite -Identity $Site -ErrorAction SilentlyContinue
-    if (-not $siteFound) { Write-Error "Cannot find site `"$Site`"."; return }
+    $siteFound = Get-CsSite -Identity $Site
+    if (-not $siteFound) { return }
+    if (Get-CsPool -Identity $Identity -ErrorAction SilentlyContinue) { Write-Error "Pool `"$Identity`" already exists."; return }
     $state = Get-LyncState
-    if (@($deployment.Pools) + @($state.Pools) | Where-Object { $_.Fqdn -eq $Identity }) { Write-Error "Pool `"$Identity`" already exists."; return }
     $pool = @{ Fqdn = $Identity; Site = $siteFound.DisplayName; Registrar = $registrarPool.Fqdn; Computers = @($ComputerFqdn); RequiresReplication = $RequiresReplication }
     $state.Pools += $pool
     Save-StandInState 'Lync' $state
