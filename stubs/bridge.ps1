@@ -2,9 +2,11 @@
 # runspace, holding one runspace of its own. Each line read is a base64 UTF-8 script; it runs in
 # that runspace (so variables and connections stay), and one reply line goes back: "@@cmp@@" and
 # JSON of the output objects, the non-terminating errors and the terminating error, if any.
-# Windows-only type names in the script are mapped to the WindowsHost stand-ins.
+# Windows-only type names in the script are mapped to the WindowsHost stand-ins; ProgramFiles holds the
+# Lync module where Lync Server installs it.
 $env:PSModulePath = (Join-Path $PSScriptRoot 'Modules') + [IO.Path]::PathSeparator + $env:PSModulePath
 if (-not $env:COMPUTERNAME) { $env:COMPUTERNAME = [Environment]::MachineName }
+if (-not $env:ProgramFiles) { $env:ProgramFiles = Join-Path $PSScriptRoot 'ProgramFiles' }
 $types = @{
     'System.DirectoryServices.ActiveDirectory.Domain'        = 'StandInDomain'
     'System.Security.Cryptography.X509Certificates.X509Store' = 'StandInCertificateStore'

@@ -72,6 +72,8 @@ namespace Office365PowerShell
             {
                 if (!IsConnected)
                 {
+                    if (_powershell != null)
+                        _powershell.Dispose();
                     _powershell = PowerShell.Create();
 
                     _powershell.Runspace = _runSpace;
@@ -225,17 +227,19 @@ namespace Office365PowerShell
                 }
                 else
                 {
+                    this._commandError = null;
                     this._isExecuted = true;
                 }
 
                 return results;
             }
-            catch
+            catch (Exception exception)
             {
                 StringBuilder errorMessage = new StringBuilder();
                 errorMessage.Append("The term '" + commandName + "' is not recognized for one of these reasons:\r\n");
                 errorMessage.Append("1- The term '" + commandName + "' is not Valid  \r\n");
                 errorMessage.Append("2- The Parameter(s) Name is Not Valid  \r\n");
+                errorMessage.Append(exception.Message);
 
                 this._commandError = errorMessage.ToString();
                 this._isExecuted = false;

@@ -91,7 +91,7 @@ namespace Serialize {
                 Type objectType = item.GetType();
                 XmlSerializer mySerializer = new XmlSerializer(objectType);
                 MemoryStream mStream = new MemoryStream();
-                using (XmlTextWriter writer = new XmlTextWriter(mStream, Encoding.UTF8) { Formatting = Formatting.Indented }) {
+                using (XmlTextWriter writer = new XmlTextWriter(mStream, new UTF8Encoding(false)) { Formatting = Formatting.Indented }) {
                     mySerializer.Serialize(writer, item);
                     mStream = (System.IO.MemoryStream)writer.BaseStream;
                     string xmlText = new UTF8Encoding().GetString(mStream.ToArray());

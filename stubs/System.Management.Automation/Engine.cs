@@ -135,7 +135,7 @@ namespace System.Management.Automation
         public void Clear() { Commands.Clear(); }
     }
 
-    public sealed class PowerShell
+    public sealed class PowerShell : IDisposable
     {
         private PowerShell() { Commands = new PSCommand(); Streams = new PSDataStreams(); }
         public static PowerShell Create() { return new PowerShell(); }
@@ -152,6 +152,9 @@ namespace System.Management.Automation
             script.Append(string.Join(" | ", Commands.Commands.Select(c => c.ToScript())));
             return Runspace.Bridge.Invoke(script.ToString(), Streams.Error);
         }
+
+        /// <summary>Holds nothing of its own: the runspace it was given stays open.</summary>
+        public void Dispose() { }
     }
 
     /// <summary>Runs a command in a runspace of its own, opened here and closed on Dispose.</summary>
@@ -321,7 +324,7 @@ namespace System.Management.Automation.Runspaces
         public T Read() { return _items.Count == 0 ? default(T) : _items.Dequeue(); }
     }
 
-    public class Pipeline
+    public class Pipeline : IDisposable
     {
         private readonly Runspace _runspace;
         internal Pipeline(Runspace runspace)
@@ -340,5 +343,8 @@ namespace System.Management.Automation.Runspaces
             try { return _runspace.Bridge.Invoke(string.Join(Environment.NewLine, Commands.Select(c => c.ToScript())), errors); }
             finally { errors.ForEach(Error.Write); }
         }
+
+        /// <summary>Holds nothing of its own: the runspace underneath stays open.</summary>
+        public void Dispose() { }
     }
 }

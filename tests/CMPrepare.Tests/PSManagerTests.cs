@@ -43,13 +43,16 @@ namespace CMPrepare.Tests
         }
 
         [Fact]
-        public void ImportModuleRecordsEachNameOnce()
+        public void ImportModuleLoadsAndRecordsEachNameOnce()
         {
             Assert.False(_manager.IsModuleExist(ScriptProvider.GetLyncModule2013Command()));
             Assert.True(_manager.ImportModule(ScriptProvider.GetLyncModule2013Command()));
             Assert.True(_manager.ImportModule(ScriptProvider.GetLyncModule2013Command()));
             Assert.True(_manager.IsModuleExist(ScriptProvider.GetLyncModule2013Command()));
+            Assert.Equal("Lync", _manager.RunScript("(Get-Module Lync).Name").Result[0].ToString());
             Assert.False(_manager.IsModuleExist("lync"));
+            Assert.False(_manager.ImportModule("NoSuchModule"));
+            Assert.False(_manager.IsModuleExist("NoSuchModule"));
         }
 
         [Fact]

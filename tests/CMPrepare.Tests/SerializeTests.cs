@@ -37,6 +37,7 @@ namespace CMPrepare.Tests
 
             var xml = Serialize.Serialize.SerializeMemoryObjectToXml(Sample(), out error);
             Assert.Contains("<DomainName>contoso.com</DomainName>", xml);
+            Assert.StartsWith("<?xml", xml, System.StringComparison.Ordinal);
             AssertSample((ListDomain)Serialize.Serialize.DeserializeMemoryXmlToObject(xml, typeof(ListDomain), out error));
         }
 

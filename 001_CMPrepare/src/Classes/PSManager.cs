@@ -87,7 +87,10 @@ namespace CMPrepare.Classes
             if (isModuleExist)
                 return true;
            
-            IniSessionState.ImportPSModule(new [] { moduleName });
+            // The runspace is already open, so the module is imported into it, and the name is
+            // listed only when that import succeeds.
+            if (RunScript("Import-Module \"" + moduleName + "\"").IsSuccess)
+                IniSessionState.ImportPSModule(new [] { moduleName });
             // The lookup compares against the exact string passed in, so a module given as a path,
             // such as the one from GetLyncModule2010Command, must be passed the same way each time
             // to be found.
@@ -162,6 +165,7 @@ namespace CMPrepare.Classes
             }
             else
             {
+                userContext.Dispose();
                 Console.WriteLine("\nWe did not find that group in that domain, perhaps the group resides in a different domain?");
             }
 
@@ -174,22 +178,24 @@ namespace CMPrepare.Classes
             try
             {
                 // A new pipeline is created on each call because a pipeline can be invoked only
-                // once; the runspace underneath is shared.
-                var powerShell = _lyncRunspace.CreatePipeline();
-                powerShell.Commands.AddScript(scriptText);
-                var invokeResult = powerShell.Invoke();
-                // Success is set first and cleared if any non-terminating error was written, while
-                // Invoke's output is kept in Result either way, so a failed summary can still
-                // carry objects.
-                resultStatus.IsSuccess = true;
-                while (!powerShell.Error.EndOfPipeline)
+                // once; the runspace underneath is shared, and the pipeline is disposed after it.
+                using (var powerShell = _lyncRunspace.CreatePipeline())
                 {
-                    resultStatus.IsSuccess = false;
-                    resultStatus.ErrorMessage =  powerShell.Error.Read().ToString();
-                    LogError(powerShell);
+                    powerShell.Commands.AddScript(scriptText);
+                    var invokeResult = powerShell.Invoke();
+                    // Success is set first and cleared if any non-terminating error was written, while
+                    // Invoke's output is kept in Result either way, so a failed summary can still
+                    // carry objects.
+                    resultStatus.IsSuccess = true;
+                    while (!powerShell.Error.EndOfPipeline)
+                    {
+                        resultStatus.IsSuccess = false;
+                        resultStatus.ErrorMessage =  powerShell.Error.Read().ToString();
+                        LogError(resultStatus.ErrorMessage);
+                    }
+                    resultStatus.Result = invokeResult;
+                    return resultStatus;
                 }
-                resultStatus.Result = invokeResult;
-                return resultStatus;
             }
             catch (Exception e)
             {
@@ -220,11 +226,10 @@ namespace CMPrepare.Classes
             }
             return stringBuilder.ToString();
         }
-        internal void LogError(Pipeline pipeline)
+        internal void LogError(string error)
         {
-            // Each call consumes one record from the error stream, which advances the same reader
-            // that the loop in InvokeAndGetResult tests.
-            Console.WriteLine(pipeline.Error.Read());
+            // Writes the error record that the loop in InvokeAndGetResult has just read.
+            Console.WriteLine(error);
 
         }
     }

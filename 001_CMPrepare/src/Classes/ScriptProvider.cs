@@ -200,9 +200,9 @@ namespace CMPrepare.Classes
             configurationFileBuilder.AppendLine("</configuration>");
 
             var command = new StringBuilder();
-            // The XML is placed in a script block instead of a quoted string, so its double quotes
-            // need no escaping, and redirecting the block writes the block's text to the file.
-            command.AppendLine("$result = {" +configurationFileBuilder.ToString() + "};");
+            // The XML is placed in a single-quoted string, so its double quotes and angle brackets
+            // need no escaping, and redirecting the string writes its text to the file.
+            command.AppendLine("$result = " + QuoteArgument(configurationFileBuilder.ToString()) + ";");
             command.AppendLine("$result >" + QuoteArgument(filePath));
             return command.ToString();
         }
@@ -247,9 +247,9 @@ namespace CMPrepare.Classes
             sb.Append("$AllFinalResult = @();");
             sb.Append("$lyncVersion = Get-CsServerVersion;");
             // The version is matched by substring, so any text that contains neither Lync Server
-            // 2013 nor Lync 2010 is labelled OCS.
+            // 2013 nor Lync Server 2010 is labelled OCS.
             sb.Append("if($lyncVersion.contains(\"Lync Server 2013\")){$version = \"Lync Server 2013\";}");
-            sb.Append("elseif($lyncVersion.contains(\"Lync 2010\")){$version = \"Lync Server 2010\";}");
+            sb.Append("elseif($lyncVersion.contains(\"Lync Server 2010\")){$version = \"Lync Server 2010\";}");
             sb.Append("else{$version = \"OCS\";}");
             sb.Append("$SipDomainDefault = Get-CsSipDomain | Where-Object {$_.IsDefault -eq $True};");
             sb.Append("$UserServices = Get-CsService -UserServer;");
@@ -286,8 +286,8 @@ namespace CMPrepare.Classes
                 logString.AppendLine(log);
             }
             var sb = new StringBuilder();
-            // Joins the entries one per line and, as SaveConfigurationFileCommand does, writes
-            // them through a script block so their quotes need no escaping.
+            // Joins the entries one per line and writes them through a script block so their
+            // quotes need no escaping.
             sb.Append(@"$AllLog ={" + logString + "};");
             sb.Append("$AllLog >" + QuoteArgument(filePath));
             return sb.ToString();
