@@ -280,7 +280,7 @@ namespace CMPrepare
                     return Serialize.Serialize.SerializeObjectToXml(Path.Combine(_folder, "OnlineDomains.xml"), _domains, out error) ? null : error;
                 });
             }
-            await RunStep("Online only flag", () => ErrorOf(Run(ScriptProvider.SetIsonlineOnlyRegistry(cmType == ContactsManagerType.OnlineOnly))));
+            await RunStep("Online only flag", () => ErrorOf(Run(ScriptProvider.SetIsOnlineOnlyRegistry(cmType == ContactsManagerType.OnlineOnly))));
             pictureBoxFinish.Image = _errors.Count == 0 ? Resources.Success : Resources.Fail;
             labelFinish.Text = _errors.Count == 0 ? "The CM server is prepared." : "Some steps failed:";
             textBoxErrors.Text = string.Join(Environment.NewLine, _errors);

@@ -92,7 +92,7 @@ namespace CMPrepare.Tests
             Assert.False(_manager.RunScript(ScriptProvider.SaveFrontEndsMachineCommand("gone.ad.fabrikam.com", Path.Combine(folder, "none"))).IsSuccess);
 
             Text(ScriptProvider.SetSuccessRegistry());
-            Text(ScriptProvider.SetIsonlineOnlyRegistry(true));
+            Text(ScriptProvider.SetIsOnlineOnlyRegistry(true));
             var registry = File.ReadAllText(Path.Combine(_state, "Registry.json"));
             Assert.Matches("\"PrepareSuccess\": \"1\",?\\s+\"IsOnlineOnly\": \"1\"|\"IsOnlineOnly\": \"1\",?\\s+\"PrepareSuccess\": \"1\"", registry);
         }

@@ -106,10 +106,10 @@ namespace CMPrepare.Classes
             // Adding an int to a string concatenates, so an applicationId of cm gives cm51817;
             // CreateCsTrustedApplication builds the same suffix, so this query finds the
             // application created there.
-            var trustedApplicationPort = applicationId + 51817;
+            var trustedApplicationId = applicationId + 51817;
             var sb = new StringBuilder();
             sb.Append("$ComputerFqdn =[System.Net.Dns]::GetHostByName(($env:computerName)).HostName;");
-            sb.Append("$TrustedApplicationIdentity = \"$ComputerFqdn/urn:application:\" + " + QuoteArgument(trustedApplicationPort) + " ;");
+            sb.Append("$TrustedApplicationIdentity = \"$ComputerFqdn/urn:application:\" + " + QuoteArgument(trustedApplicationId) + " ;");
             sb.Append("Get-CSTrustedApplication -Identity $TrustedApplicationIdentity");
             return sb.ToString();
         }
@@ -148,13 +148,13 @@ namespace CMPrepare.Classes
                     else { break; }
 
                 }
-            var trustedApplicationPort = applicationId + 51817;
+            var trustedApplicationId = applicationId + 51817;
             var sb = new StringBuilder();
             sb.Append("$ComputerFqdn =[System.Net.Dns]::GetHostByName(($env:computerName)).HostName;");
             sb.Append("$NewPoolIdentity=$ComputerFqdn;");
             // The pool FQDN is the local host's FQDN, which matches the pool that
             // CreateCsTrustedApplicationPoolCommand creates; the port is written as a bare number.
-            sb.Append("New-CSTrustedApplication –ApplicationId "+QuoteArgument(trustedApplicationPort)+" -TrustedApplicationPoolFqdn $NewPoolIdentity -Port "+ ApplicationPort + ";");
+            sb.Append("New-CSTrustedApplication –ApplicationId "+QuoteArgument(trustedApplicationId)+" -TrustedApplicationPoolFqdn $NewPoolIdentity -Port "+ ApplicationPort + ";");
             return sb.ToString();
         }
 
@@ -236,7 +236,7 @@ namespace CMPrepare.Classes
             // view; Set-ItemProperty needs that key to exist already.
             return "set-itemproperty -Path \"HKLM:SOFTWARE\\Wow6432Node\\Obmevel\\CM Configuration\" -Name \"PrepareSuccess\" -value \"1\"";
         }
-        internal static string SetIsonlineOnlyRegistry(bool isOnlineOnly)
+        internal static string SetIsOnlineOnlyRegistry(bool isOnlineOnly)
         {
             return isOnlineOnly ? "set-itemproperty -Path \"HKLM:SOFTWARE\\Wow6432Node\\Obmevel\\CM Configuration\" -Name \"IsOnlineOnly\" -value \"1\"" : "set-itemproperty -Path \"HKLM:SOFTWARE\\Wow6432Node\\Obmevel\\CM Configuration\" -Name \"IsOnlineOnly\" -value \"0\"";
         }
@@ -278,10 +278,10 @@ namespace CMPrepare.Classes
             sb.Append("$AllFinalResult");
             return sb.ToString();
         }
-        internal static string SaveTopologyLogCommand(List<string> topolpgyLog, string filePath)
+        internal static string SaveTopologyLogCommand(List<string> topologyLog, string filePath)
         {
             var logString = new StringBuilder();
-            foreach (var log in topolpgyLog)
+            foreach (var log in topologyLog)
             {
                 logString.AppendLine(log);
             }
