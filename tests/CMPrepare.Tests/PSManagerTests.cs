@@ -19,11 +19,11 @@ namespace CMPrepare.Tests
         [Fact]
         public void RunScriptSwitchesPolicyForTheRunAndRestoresIt()
         {
-            Assert.Equal(ExecutionPolicy.RemoteSigned, _manager.GetCurentExecutionPolice());
+            Assert.Equal(ExecutionPolicy.RemoteSigned, _manager.GetCurrentExecutionPolicy());
             var result = _manager.RunScript("$answer = 40 + 2; 'during'; Get-ExecutionPolicy");
             Assert.True(result.IsSuccess, result.ErrorMessage);
             Assert.Equal("during\nUnrestricted\n", _manager.ConvertCollectionToString(result.Result).Replace("\r", ""));
-            Assert.Equal(ExecutionPolicy.RemoteSigned, _manager.GetCurentExecutionPolice());
+            Assert.Equal(ExecutionPolicy.RemoteSigned, _manager.GetCurrentExecutionPolicy());
             Assert.Equal(42, _manager.RunScript("$answer").Result[0].BaseObject);
         }
 
@@ -39,7 +39,7 @@ namespace CMPrepare.Tests
             Assert.False(thrown.IsSuccess);
             Assert.Equal("stopped", thrown.ErrorMessage);
             Assert.Empty(thrown.Result);
-            Assert.Equal(ExecutionPolicy.RemoteSigned, _manager.GetCurentExecutionPolice());
+            Assert.Equal(ExecutionPolicy.RemoteSigned, _manager.GetCurrentExecutionPolicy());
         }
 
         [Fact]

@@ -43,17 +43,17 @@ namespace CMPrepare.Classes
             var resultStatus = new ResultSummary();
             try
             {
-                //get current execution police
-               var executionPolice = GetCurentExecutionPolice();
-                // if current execution police is not 'Unrestricted' change it to 'Unrestricted' and then change it back after running the command 
-               if (executionPolice != ExecutionPolicy.Unrestricted)
+                //get current execution policy
+               var executionPolicy = GetCurrentExecutionPolicy();
+                // if current execution policy is not 'Unrestricted' change it to 'Unrestricted' and then change it back after running the command 
+               if (executionPolicy != ExecutionPolicy.Unrestricted)
                {
                    ChangeExecutionPolicy(ExecutionPolicy.Unrestricted);
                    resultStatus = InvokeAndGetResult(scriptText);
                    // This still runs when the script fails, because InvokeAndGetResult catches its
                    // own exceptions and returns a failed summary; only an exception from the
                    // policy calls themselves skips the restore and goes to the catch below.
-                   ChangeExecutionPolicy(executionPolice); 
+                   ChangeExecutionPolicy(executionPolicy); 
                }
                else
                {
@@ -66,12 +66,12 @@ namespace CMPrepare.Classes
                 // Reached when reading or changing the policy throws; Result is set to an empty
                 // collection so callers can enumerate it without a null check.
                 resultStatus.IsSuccess = false;
-                resultStatus.ErrorMessage = e.Message; ;
+                resultStatus.ErrorMessage = e.Message;
                 resultStatus.Result = new Collection<PSObject>();
                 return resultStatus;
             }
         }
-        public ExecutionPolicy GetCurentExecutionPolice()
+        public ExecutionPolicy GetCurrentExecutionPolicy()
         {
             var resultof = Invoker(ScriptProvider.GetExecutionPolicyCommand());
             // The cast expects Get-ExecutionPolicy to return an ExecutionPolicy as its base
@@ -83,8 +83,7 @@ namespace CMPrepare.Classes
         {
             // Returns true at once when the name is already listed, so repeated calls add no
             // duplicate entry.
-            var isModuleExist = IsModuleExist(moduleName );
-            if (isModuleExist)
+            if (IsModuleExist(moduleName))
                 return true;
            
             // The runspace is already open, so the module is imported into it, and the name is
@@ -94,8 +93,7 @@ namespace CMPrepare.Classes
             // The lookup compares against the exact string passed in, so a module given as a path,
             // such as the one from GetLyncModule2010Command, must be passed the same way each time
             // to be found.
-            var lastModule = IsModuleExist(moduleName);
-            return lastModule;
+            return IsModuleExist(moduleName);
         }
         public bool IsModuleExist(string moduleName)
         {
@@ -106,13 +104,13 @@ namespace CMPrepare.Classes
         /// <summary>
         /// By default, powerShell wouldn't run scripts.
         /// first run this method and Set it to Unrestricted
-        /// Execution police helpful link= http://technet.microsoft.com/en-us/library/ee176949.aspx
+        /// Execution policy helpful link= http://technet.microsoft.com/en-us/library/ee176949.aspx
         /// </summary>
-        public void ChangeExecutionPolicy(ExecutionPolicy police)
+        public void ChangeExecutionPolicy(ExecutionPolicy policy)
         {
             // Each case sends a literal Set-ExecutionPolicy command through Invoker; any value
             // outside the six handled names throws.
-            switch (police)
+            switch (policy)
             {
                 case ExecutionPolicy.Unrestricted:
                     Invoker("Set-ExecutionPolicy Unrestricted");
@@ -133,7 +131,7 @@ namespace CMPrepare.Classes
                     Invoker("Set-ExecutionPolicy Undefined");
                     break;
                 default:
-                    throw new ArgumentOutOfRangeException("police");
+                    throw new ArgumentOutOfRangeException("policy");
             }
         }
 
@@ -151,16 +149,16 @@ namespace CMPrepare.Classes
             // FindByIdentity on the next line returns null when the domain has no group with that
             // name.
             var userContext = new PrincipalContext(ContextType.Domain, domain);
-            GroupPrincipal go = GroupPrincipal.FindByIdentity(userContext, IdentityType.Name, group);
+            GroupPrincipal groupPrincipal = GroupPrincipal.FindByIdentity(userContext, IdentityType.Name, group);
 
-            if (go != null)
+            if (groupPrincipal != null)
             {
                 // GetMembers(true) expands nested groups recursively, so users reached through
                 // subgroups are included; a member with no user principal name adds a null entry.
-                userNames.AddRange(go.GetMembers(true).Select(p => p.UserPrincipalName));
+                userNames.AddRange(groupPrincipal.GetMembers(true).Select(p => p.UserPrincipalName));
 
                 //clean up
-                go.Dispose();
+                groupPrincipal.Dispose();
                 userContext.Dispose();
             }
             else
@@ -179,18 +177,18 @@ namespace CMPrepare.Classes
             {
                 // A new pipeline is created on each call because a pipeline can be invoked only
                 // once; the runspace underneath is shared, and the pipeline is disposed after it.
-                using (var powerShell = _lyncRunspace.CreatePipeline())
+                using (var pipeline = _lyncRunspace.CreatePipeline())
                 {
-                    powerShell.Commands.AddScript(scriptText);
-                    var invokeResult = powerShell.Invoke();
+                    pipeline.Commands.AddScript(scriptText);
+                    var invokeResult = pipeline.Invoke();
                     // Success is set first and cleared if any non-terminating error was written, while
                     // Invoke's output is kept in Result either way, so a failed summary can still
                     // carry objects.
                     resultStatus.IsSuccess = true;
-                    while (!powerShell.Error.EndOfPipeline)
+                    while (!pipeline.Error.EndOfPipeline)
                     {
                         resultStatus.IsSuccess = false;
-                        resultStatus.ErrorMessage =  powerShell.Error.Read().ToString();
+                        resultStatus.ErrorMessage =  pipeline.Error.Read().ToString();
                         LogError(resultStatus.ErrorMessage);
                     }
                     resultStatus.Result = invokeResult;
@@ -201,7 +199,7 @@ namespace CMPrepare.Classes
             {
                 // Terminating script errors arrive here as exceptions and give an empty Result.
                 resultStatus.IsSuccess = false;
-                resultStatus.ErrorMessage = e.Message; ;
+                resultStatus.ErrorMessage = e.Message;
                 resultStatus.Result = new Collection<PSObject>();
                 return resultStatus;
             }
@@ -220,9 +218,9 @@ namespace CMPrepare.Classes
             StringBuilder stringBuilder = new StringBuilder();
             // Each object is rendered with ToString on its own line; an empty collection yields an
             // empty string.
-            foreach (PSObject obj2 in results)
+            foreach (PSObject psObject in results)
             {
-                stringBuilder.AppendLine(obj2.ToString());
+                stringBuilder.AppendLine(psObject.ToString());
             }
             return stringBuilder.ToString();
         }
