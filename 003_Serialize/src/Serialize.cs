@@ -36,13 +36,13 @@ namespace Serialize {
         public static bool SerializeObjectToXml(string filePath, object item, out string errorMessage) {
             try {
                 Type objectType = item.GetType();
-                XmlSerializer sr = new XmlSerializer(objectType);
+                XmlSerializer mySerializer = new XmlSerializer(objectType);
 
                 // Open the file for writing.
                 // Serialize the object and close the file.
                 // NOTE: Prefer make a using for 'StreamWriter' because if didn't closed "Serialization error" will occour.
                 using (StreamWriter fStream = new StreamWriter(filePath)) {
-                    sr.Serialize(fStream.BaseStream, item);
+                    mySerializer.Serialize(fStream.BaseStream, item);
                     errorMessage = string.Empty;
                     return true;
                 }
@@ -93,7 +93,6 @@ namespace Serialize {
                 MemoryStream mStream = new MemoryStream();
                 using (XmlTextWriter writer = new XmlTextWriter(mStream, new UTF8Encoding(false)) { Formatting = Formatting.Indented }) {
                     mySerializer.Serialize(writer, item);
-                    mStream = (System.IO.MemoryStream)writer.BaseStream;
                     string xmlText = new UTF8Encoding().GetString(mStream.ToArray());
                     mStream.Dispose();
                     errorMessage = string.Empty;

@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -13,10 +12,9 @@ namespace Serialize {
         public static string Encrypt(string toEncrypt) {
             byte[] key;
             byte[] bytes = Encoding.UTF8.GetBytes(toEncrypt);
-            AppSettingsReader settingsReader = new AppSettingsReader();
-            string testEncoderword = "REPLACE_WITH_PASSPHRASE";
+            string passphrase = "REPLACE_WITH_PASSPHRASE";
             MD5CryptoServiceProvider hashmd5 = new MD5CryptoServiceProvider();
-            key = hashmd5.ComputeHash(Encoding.UTF8.GetBytes(testEncoderword));
+            key = hashmd5.ComputeHash(Encoding.UTF8.GetBytes(passphrase));
             hashmd5.Clear();
             TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
             tdes.Key = key;
@@ -37,10 +35,9 @@ namespace Serialize {
         public static string Decrypt(string cipherString) {
             byte[] key;
             byte[] bytes = Convert.FromBase64String(cipherString);
-            AppSettingsReader settingsReader = new AppSettingsReader();
-            string testEncoderword = "REPLACE_WITH_PASSPHRASE";
+            string passphrase = "REPLACE_WITH_PASSPHRASE";
             MD5CryptoServiceProvider hashmd5 = new MD5CryptoServiceProvider();
-            key = hashmd5.ComputeHash(Encoding.UTF8.GetBytes(testEncoderword));
+            key = hashmd5.ComputeHash(Encoding.UTF8.GetBytes(passphrase));
             hashmd5.Clear();
 
             TripleDESCryptoServiceProvider tdes = new TripleDESCryptoServiceProvider();
