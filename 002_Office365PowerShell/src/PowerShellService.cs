@@ -194,9 +194,6 @@ namespace Office365PowerShell
             Collection<ErrorRecord> errors = null;
             try
             {
-                results = null;
-                errors = null;
-
                 powershell.Commands.Clear();
                 
                 Command command = new Command(commandName);

@@ -60,25 +60,21 @@ namespace CMPrepare.Classes
                 else
                 {
                     allOnlineDomains.IsSuccess = false;
-                    var error = Office365Service.CommandError;
                     MessageBox.Show("System can't load domains", "Contacts Manager Online", MessageBoxButtons.OK,
                                     MessageBoxIcon.Stop);
-                    allOnlineDomains.IsSuccess = false;
-                    allOnlineDomains.ErrorMessage = error;
+                    allOnlineDomains.ErrorMessage = Office365Service.CommandError;
                 }
             }
             else
             {
                 allOnlineDomains.IsSuccess = false;
-                var error = Office365Service.ConnectError;
                 MessageBox.Show(
                     "You can't connect to office365.This happened to one of the following reasons\n" +
                     "1- Check your credentials.\n" +
                     "2- You have to be in administrators group.\n" +
                     "3- You are not connected to the Internet. ", "Contacts Manager Online", MessageBoxButtons.OK,
                     MessageBoxIcon.Stop);
-                allOnlineDomains.IsSuccess = false;
-                allOnlineDomains.ErrorMessage = error;
+                allOnlineDomains.ErrorMessage = Office365Service.ConnectError;
             }
             return allOnlineDomains;
         }
